@@ -217,6 +217,8 @@ namespace AddOnPack
 				{
 				}
 			}
+			x64?.Dispose();
+			x86?.Dispose();
 		}
 
 		private void grdMain_MouseMove(object sender, MouseEventArgs e)
