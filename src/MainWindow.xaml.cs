@@ -174,29 +174,29 @@ namespace AddOnPack
 			{
 				return;
 			}
-			var cache = grid.Tag.ToString().Split(new char[] { '|' });
+			var parts = grid.Tag.ToString().Split(new char[] { '|' });
 			// The Tag is "check|check_x64|action|error_action". A '|' inside any value changes the
 			// part count, and the click then does nothing.
-			if (cache.Length != 4)
+			if (parts.Length != 4)
 			{
 				return;
 			}
-			var x64 = Registry.LocalMachine.OpenSubKey(cache[0]);
-			var x86 = Registry.LocalMachine.OpenSubKey(cache[1]);
+			var x86 = Registry.LocalMachine.OpenSubKey(parts[0]);
+			var x64 = Registry.LocalMachine.OpenSubKey(parts[1]);
 			// Finding either registry key under HKLM counts as installed.
 			if (x64 == null && x86 == null)
 			{
 				try
 				{
-					Process.Start(cache[2]);
+					Process.Start(parts[2]);
 				}
 				catch
 				{
 					try
 					{
-						if (!string.IsNullOrEmpty(cache[3]))
+						if (!string.IsNullOrEmpty(parts[3]))
 						{
-							Process.Start(cache[3]);
+							Process.Start(parts[3]);
 						}
 					}
 					catch
@@ -208,9 +208,9 @@ namespace AddOnPack
 			{
 				try
 				{
-					if (!string.IsNullOrEmpty(cache[3]))
+					if (!string.IsNullOrEmpty(parts[3]))
 					{
-						Process.Start(cache[3]);
+						Process.Start(parts[3]);
 					}
 				}
 				catch
