@@ -19,12 +19,12 @@ namespace AddOnPack
 	/// </summary>
 	public partial class MainWindow : Window
 	{
-		private List<ItemInfo> lstConfg = null;
+		private List<ItemInfo> lstConfig = null;
 		private bool flagWnd = false;
 		public MainWindow()
 		{
 			InitializeComponent();
-			this.lstConfg = new List<ItemInfo>();
+			this.lstConfig = new List<ItemInfo>();
 			if (File.Exists("config.ini"))
 			{
 				// Lines are split only on CRLF, so a file saved with bare LF line endings is read
@@ -48,7 +48,7 @@ namespace AddOnPack
 						// added when the next header appears and again after the loop ends.
 						if (item != null && item.Count > 0)
 						{
-							lstConfg.Add(item);
+							lstConfig.Add(item);
 						}
 						item = new ItemInfo();
 					}
@@ -145,10 +145,10 @@ namespace AddOnPack
 				}
 				if (item != null && item.Count > 0)
 				{
-					lstConfg.Add(item);
+					lstConfig.Add(item);
 				}
 			}
-			foreach (var item in lstConfg.ToArray())
+			foreach (var item in lstConfig.ToArray())
 			{
 				var elem = item.GetRowElement();
 				if (elem != null)
