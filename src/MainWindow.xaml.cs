@@ -92,8 +92,7 @@ namespace AddOnPack
 								}
 								try
 								{
-									var col = (new BrushConverter()).ConvertFrom(split[1]) as SolidColorBrush;
-									this.txtTitle.Foreground = col;
+									this.txtTitle.Foreground = (new BrushConverter()).ConvertFrom(split[1]) as SolidColorBrush;
 								}
 								catch
 								{
@@ -106,8 +105,7 @@ namespace AddOnPack
 								}
 								try
 								{
-									var col = (new BrushConverter()).ConvertFrom(split[1]) as SolidColorBrush;
-									this.Background = col;
+									this.Background = (new BrushConverter()).ConvertFrom(split[1]) as SolidColorBrush;
 								}
 								catch
 								{
@@ -148,7 +146,7 @@ namespace AddOnPack
 					lstConfig.Add(item);
 				}
 			}
-			foreach (var item in lstConfig.ToArray())
+			foreach (var item in lstConfig)
 			{
 				var elem = item.GetRowElement();
 				if (elem != null)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.ConstrainedExecution;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows;
@@ -87,8 +86,7 @@ namespace AddOnPack.Models
                     {
                         // A colour string that cannot be converted is ignored, and the default
                         // foreground stays.
-                        var brs = (new BrushConverter()).ConvertFrom(this["title_color"]) as SolidColorBrush;
-                        txt.Foreground = brs;
+                        txt.Foreground = (new BrushConverter()).ConvertFrom(this["title_color"]) as SolidColorBrush;
                     }
                     catch
                     {
@@ -133,8 +131,7 @@ namespace AddOnPack.Models
                 {
                     try
                     {
-                        var brs = (new BrushConverter()).ConvertFrom(this["message_color"]) as SolidColorBrush;
-                        txt.Foreground = brs;
+                        txt.Foreground = (new BrushConverter()).ConvertFrom(this["message_color"]) as SolidColorBrush;
                     }
                     catch
                     {
